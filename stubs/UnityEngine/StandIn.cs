@@ -49,6 +49,9 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>The scene's top objects, with those kept between scenes.</summary>
+		public static List<GameObject> Roots() { return all.Where(g => g.transform.parent == null).ToList(); }
+
 		/// <summary>Runs one frame of the given length.</summary>
 		public static void Frame(float deltaTime)
 		{
