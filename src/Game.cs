@@ -609,7 +609,10 @@ public class Game : NetworkBehaviour
         }
 
         yield return new WaitForSeconds(.5f);
-        if (blueRobotTile == null)
+        // A jump in progress goes on with the selected robot, whichever capture the search chose.
+        if (cantDeselect && tiles[result[0], result[1]] != selectedTile1)
+            TilePressed(validAttackTiles[0], true);
+        else if (blueRobotTile == null)
             TilePressed(tiles[result[2] > 7 ? result[2] % 10 : result[2], result[3] > 7 ? result[3] % 10 : result[3]], true);
         else
         {

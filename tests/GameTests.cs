@@ -87,9 +87,7 @@ public class GameTests
 	{
 		World.Start();
 		Game game = World.StartGame(1);
-		for (int row = 5; row < 8; row++)
-			for (int col = row % 2; col < 8; col += 2)
-				if (!(col == 5 && row == 5)) World.Remove(col, row);
+		World.Keep((5, 5), (2, 2), (0, 0));
 		World.Play(2, 2, 3, 3);
 		World.Play(5, 5, 4, 4);
 		World.Play(3, 3, 5, 5);
@@ -111,6 +109,22 @@ public class GameTests
 		Assert.Equal(11, World.Count('r'));
 		Assert.Equal("Ann", World.Find<TextMesh>("Name").text);
 		Assert.Empty(StandIn.errors);
+	}
+
+	[Fact]
+	public void TheComputerGoesOnJumpingWithTheSameRobot()
+	{
+		// Blue's man at (2,6) takes the crowned robot at (3,5) and then the man at (5,3), which blue's
+		// man at (6,4) could take too.
+		World.Start();
+		World.StartGame(0);
+		World.Relocate(2, 2, 3, 5).isCrowned = true;
+		World.Relocate(4, 2, 5, 3);
+		World.Relocate(7, 5, 6, 4);
+		World.Keep((0, 0), (3, 5), (5, 3), (2, 6), (6, 4));
+		World.Play(0, 0, 1, 1, 20);
+		Assert.Equal(new[] { "7  . . . .", "6 . . . . ", "5  . . . .", "4 . . . b ", "3  . . . .", "2 . . . b ", "1  r . . .", "0 . . . . " }, World.Board());
+		Assert.Equal("Ann", World.Find<TextMesh>("Name").text);
 	}
 
 	[Fact]

@@ -74,6 +74,25 @@ static class World
 
 	public static int Count(char piece) { return Board().Sum(row => row.Count(c => c == piece)); }
 
+	/// <summary>Leaves only the robots on the given squares.</summary>
+	public static void Keep(params (int col, int row)[] squares)
+	{
+		for (int row = 0; row < 8; row++)
+			for (int col = row % 2; col < 8; col += 2)
+				if (Tile(col, row).robot && !System.Array.Exists(squares, s => s == (col, row))) Remove(col, row);
+	}
+
+	/// <summary>Puts a robot on another square.</summary>
+	public static Robot Relocate(int fromCol, int fromRow, int toCol, int toRow)
+	{
+		Robot robot = Tile(fromCol, fromRow).robot;
+		Tile(fromCol, fromRow).robot = null;
+		Tile(toCol, toRow).robot = robot;
+		robot.currentTile = Tile(toCol, toRow);
+		robot.transform.position = Tile(toCol, toRow).transform.position;
+		return robot;
+	}
+
 	/// <summary>Takes a robot off the board, as a capture would.</summary>
 	public static void Remove(int col, int row)
 	{
