@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -103,5 +104,32 @@ public class MenuTests
 		World.Run(3);
 		Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
 		Assert.False(World.Active("RateButton"));
+	}
+}
+
+public class LanguageTests
+{
+	[Fact]
+	public void AChosenLanguageShowsEveryTextItsFontAndIsRemembered()
+	{
+		World.Start();
+		Menu menu = World.Find<Menu>("Menu");
+		menu.LanguageButtonPressed();
+		menu.LanguageDown(World.Find<Text>("Spanish/name"));
+		menu.LanguageUp(World.Find<Text>("Spanish/name"));
+		menu.OptionPressed(0);
+		Assert.Equal(new[] { "Jugador 1", "Empezar", "Dificultad", "Media", "Saltos obligatorios" },
+			new[] { "Player1Label", "StartButton/Text", "DifficultyLabel", "DifficultyValueLabel", "ForcedJumpsLabel" }.Select(World.Text));
+		Assert.Equal("es", PlayerPrefs.GetString("language"));
+
+		menu.LanguageUp(World.Find<Text>("Thai/name"));
+		Assert.Equal("ระดับความยาก", World.Text("DifficultyLabel"));
+		Assert.Equal("thai", World.Find<Text>("DifficultyLabel").font.name);
+
+		World.Start(() => PlayerPrefs.SetString("language", "ar"));
+		Game game = World.StartGame(0);
+		Assert.Equal("القائمة", World.Text("MenuButton"));
+		game.LeaveGame();
+		Assert.Equal("Ann غادر اللعبة", World.Text("MessageText"));
 	}
 }
