@@ -18,7 +18,7 @@ namespace UnityEngine.Networking.Match
 	public class MatchInfoSnapshot
 	{
 		public string name;
-		public int currentSize, maxSize;
+		public int currentSize;
 		public ulong networkId;
 	}
 
@@ -69,7 +69,7 @@ namespace UnityEngine.Networking.Match
 			List<MatchInfoSnapshot> matches = Directory.GetFiles(folder, "*.match")
 				.Select(f => (id: ulong.Parse(Path.GetFileNameWithoutExtension(f)), lines: File.ReadAllLines(f)))
 				.Where(m => m.lines.Length == 5 && m.lines[3] == "1" && m.lines[0].Contains(matchNameFilter))
-				.Select(m => new MatchInfoSnapshot { name = m.lines[0], maxSize = int.Parse(m.lines[1]), currentSize = int.Parse(m.lines[4]), networkId = m.id })
+				.Select(m => new MatchInfoSnapshot { name = m.lines[0], currentSize = int.Parse(m.lines[4]), networkId = m.id })
 				.Skip(startPageNumber * resultPageSize).Take(resultPageSize).ToList();
 			Answer(() => callback(true, "", matches));
 		}

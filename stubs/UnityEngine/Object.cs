@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -139,10 +138,7 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 	}
 
-	public class Behaviour : Component
-	{
-		public bool enabled = true;
-	}
+	public class Behaviour : Component { }
 
 	public class MonoBehaviour : Behaviour
 	{

@@ -63,13 +63,13 @@ namespace UnityEngine
 			foreach (Action a in due) Guard(a);
 			poll?.Invoke();
 			foreach (MonoBehaviour m in behaviours.ToList())
-				if (m && m.awoken && !m.started && m.enabled && m.gameObject.activeInHierarchy)
+				if (m && m.awoken && !m.started && m.gameObject.activeInHierarchy)
 				{
 					m.started = true;
 					Call(m, "Start");
 				}
 			foreach (MonoBehaviour m in behaviours.ToList())
-				if (m && m.started && m.enabled && m.gameObject.activeInHierarchy)
+				if (m && m.started && m.gameObject.activeInHierarchy)
 					Call(m, "Update");
 			foreach (Routine r in routines.ToList())
 			{
