@@ -36,10 +36,17 @@ namespace UnityEngine.Networking.Match
 
 		static string FileOf(ulong networkId) { return Path.Combine(Folder() ?? "", networkId + ".match"); }
 
-		// A match file's lines: name, size, host port, listed (1/0), players in it.
+		// A match file's lines: name, size, host port, listed (1/0), players in it, the host's process.
 		static string[] Read(ulong networkId)
 		{
 			return Folder() != null && File.Exists(FileOf(networkId)) ? File.ReadAllLines(FileOf(networkId)) : null;
+		}
+
+		/// <summary>A match whose host has stopped is gone from the service, as when its host drops out.</summary>
+		static bool HostRuns(string processId)
+		{
+			try { return !System.Diagnostics.Process.GetProcessById(int.Parse(processId)).HasExited; }
+			catch (ArgumentException) { return false; }
 		}
 
 		static void Answer(Action answer) { StandIn.nextFrame.Add(answer); }
@@ -53,7 +60,7 @@ namespace UnityEngine.Networking.Match
 				return;
 			}
 			MatchInfo info = new MatchInfo { port = NetworkServer.Listen(), networkId = (ulong)new System.Random().NextInt64(1, long.MaxValue), nodeId = 1 };
-			File.WriteAllLines(FileOf(info.networkId), new[] { matchName, matchSize.ToString(), info.port.ToString(), matchAdvertise ? "1" : "0", "1" });
+			File.WriteAllLines(FileOf(info.networkId), new[] { matchName, matchSize.ToString(), info.port.ToString(), matchAdvertise ? "1" : "0", "1", Environment.ProcessId.ToString() });
 			Answer(() => callback(true, "", info));
 		}
 
@@ -68,7 +75,7 @@ namespace UnityEngine.Networking.Match
 			}
 			List<MatchInfoSnapshot> matches = Directory.GetFiles(folder, "*.match")
 				.Select(f => (id: ulong.Parse(Path.GetFileNameWithoutExtension(f)), lines: File.ReadAllLines(f)))
-				.Where(m => m.lines.Length == 5 && m.lines[3] == "1" && m.lines[0].Contains(matchNameFilter))
+				.Where(m => m.lines.Length == 6 && m.lines[3] == "1" && m.lines[0].Contains(matchNameFilter) && HostRuns(m.lines[5]))
 				.Select(m => new MatchInfoSnapshot { name = m.lines[0], currentSize = int.Parse(m.lines[4]), networkId = m.id })
 				.Skip(startPageNumber * resultPageSize).Take(resultPageSize).ToList();
 			Answer(() => callback(true, "", matches));
