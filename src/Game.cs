@@ -461,8 +461,9 @@ public class Game : NetworkBehaviour
                             selectedTile1.ShowSelected(false);
                             SelectRobot(tile);
 
-                            foreach (Tile t in validAttackTiles)
-                                t.Highlight(true);
+                            if (oneplayer && player1Turn || (!oneplayer && !networkGame) || (networkGame && player1Turn == isServer))
+                                foreach (Tile t in validAttackTiles)
+                                    t.Highlight(true);
                             foreach (Robot r in robotsWithJumps)
                                 r.currentTile.Highlight(false);
                         }
@@ -580,8 +581,8 @@ public class Game : NetworkBehaviour
 
         Tile blueRobotTile = null;
         // A result origin of (0,0) is taken as a real move only when tile (0,0) holds a blue
-        // robot. Otherwise the first blue robot found, scanning row by row, makes a random simple
-        // move instead.
+        // robot. Otherwise the first blue robot found, scanning row by row, that may move (one with
+        // a jump while a jump is forced) makes a random move instead.
         if (result[0] == 0 && result[1] == 0)
         {
             if (tiles[0, 0].robot == null || tiles[0, 0].robot.red)
@@ -591,7 +592,7 @@ public class Game : NetworkBehaviour
                     {
                         if (tiles[j, i])
                             if (tiles[j, i].robot)
-                                if (!tiles[j, i].robot.red)
+                                if (!tiles[j, i].robot.red && (robotsWithJumps.Count > 0 && forcedJumps ? robotsWithJumps.Contains(tiles[j, i].robot) : GetNoOfAvailableMoves(tiles[j, i]) > 0))
                                 {
                                     blueRobotTile = tiles[j, i];
                                     break;
@@ -638,9 +639,10 @@ public class Game : NetworkBehaviour
                 CheckMoveTile(movePos2, attackPos2);
             }
 
-            // Random.Range with ints excludes the upper bound, so the index stays valid. An empty
-            // validMoveTiles list makes this throw.
-            TilePressed(validMoveTiles[Random.Range(0, validMoveTiles.Count)], true);
+            // Random.Range with ints excludes the upper bound, so the index stays valid. A jump is
+            // taken when one is forced or the robot has no simple move.
+            System.Collections.Generic.List<Tile> pressTiles = validMoveTiles.Count == 0 || (robotsWithJumps.Count > 0 && forcedJumps) ? validAttackTiles : validMoveTiles;
+            TilePressed(pressTiles[Random.Range(0, pressTiles.Count)], true);
         }
     }
 

@@ -17,6 +17,7 @@ public class MyNetworkManager : NetworkManager
 	public string player1NameString = "";
 	public string player2NameString = "";
 	private bool matchCreated = false;
+	IEnumerator waitForOtherPlayers;
 	NetworkConnection c;
     private Game gameScript;
     private Menu menuScript;
@@ -223,7 +224,7 @@ public class MyNetworkManager : NetworkManager
 		{
 			if(NetworkServer.connections.Count == 1)
 			{
-				StartCoroutine(WaitForOtherPlayers());
+				StartCoroutine(waitForOtherPlayers = WaitForOtherPlayers());
 			}
 			else
 			{
@@ -357,7 +358,7 @@ public class MyNetworkManager : NetworkManager
 
                 menuScript.SetMessage(LanguageHelper.GetTextValue("waiting for another player"));
                 
-                StartCoroutine(WaitForOtherPlayers());
+                StartCoroutine(waitForOtherPlayers = WaitForOtherPlayers());
             }
             catch(System.Exception)
 			{
@@ -476,7 +477,7 @@ public class MyNetworkManager : NetworkManager
 
 		if (matchCreated)
 		{
-			StopCoroutine(WaitForOtherPlayers());
+			StopCoroutine(waitForOtherPlayers);
 
 			if (ClientScene.readyConnection != null)
 			{

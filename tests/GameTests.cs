@@ -128,6 +128,31 @@ public class GameTests
 	}
 
 	[Fact]
+	public void WhenTheSearchGivesNoMoveTheComputerMovesARobotThatMay()
+	{
+		// An unknown difficulty searches no plies. Two blue robots can take red's man at (5,5), and the
+		// first blue robot scanned, at (1,5), cannot.
+		World.Start(() => PlayerPrefs.SetString("difficulty", "hard"));
+		World.StartGame(0);
+		World.Relocate(2, 2, 4, 4);
+		World.Keep((0, 0), (4, 4), (1, 5), (4, 6), (6, 6));
+		World.Play(4, 4, 5, 5, 10);
+		Assert.Equal(new[] { "7  . . . .", "6 . . . b ", "5  b . . .", "4 . . . b ", "3  . . . .", "2 . . . . ", "1  . . . .", "0 r . . . " }, World.Board());
+		Assert.Equal("Ann", World.Find<TextMesh>("Name").text);
+
+		// The first blue robot scanned, at (0,4), is blocked.
+		World.Start(() => PlayerPrefs.SetString("difficulty", "hard"));
+		World.StartGame(0);
+		World.Relocate(0, 2, 1, 3);
+		World.Relocate(1, 5, 0, 4);
+		World.Keep((2, 2), (1, 3), (6, 0), (0, 4), (5, 7));
+		World.Play(6, 0, 7, 1, 10);
+		Assert.Equal("7  . . . .", World.Board()[0]);
+		Assert.Equal("Ann", World.Find<TextMesh>("Name").text);
+		Assert.Empty(StandIn.errors);
+	}
+
+	[Fact]
 	public void TheMenuButtonsGoBackToTheMenuWhereTheAdIsShown()
 	{
 		World.Start();
