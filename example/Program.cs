@@ -30,8 +30,8 @@ public static class Program
 		PlayerPrefs.Save();
 	}
 
-	/// <summary>Carries out one command; false for a command it does not know.</summary>
-	public static bool Run(string line)
+	/// <summary>Carries out one command, or lists the commands for one it does not know.</summary>
+	static void Run(string line)
 	{
 		string[] words = line.Trim().Split(' ');
 		switch (words[0])
@@ -45,27 +45,26 @@ public static class Program
 					int ahead = (int)(i * FrameLength * 1000 - clock.ElapsedMilliseconds);
 					if (ahead > 0) Thread.Sleep(ahead);
 				}
-				return true;
+				return;
 			case "click":
 				Click(Find(words[1]), words[2], words.Length > 3 ? words[3] : null);
-				return true;
+				return;
 			case "type":
 				Find(words[1]).GetComponent<InputField>().text = string.Join(" ", words.Skip(2));
-				return true;
+				return;
 			case "mouse":
 				StandIn.Send(Find(words[1]), "OnMouseDown");
 				StandIn.Send(Find(words[1]), "OnMouseUp");
-				return true;
+				return;
 			case "pause":
 			case "resume":
 				StandIn.Broadcast("OnApplicationPause", words[0] == "pause");
-				return true;
+				return;
 			case "show":
 				Console.Write(Show());
-				return true;
+				return;
 		}
 		Console.WriteLine("commands: wait S, click PATH METHOD [ARG], type PATH TEXT, mouse PATH, pause, resume, show, quit");
-		return false;
 	}
 
 	static GameObject Find(string path)
