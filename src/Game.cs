@@ -973,22 +973,6 @@ public class Game : NetworkBehaviour
     {
         PlayerPrefs.SetString("playing", "no");
     }
-    private void UNetVersion()
-    {
-
-    }
-
-    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
-    {
-
-        return false;
-
-    }
-
-    public override void OnDeserialize(NetworkReader reader, bool initialState)
-    {
-
-    }
 
     public bool GetIsServer()
     {

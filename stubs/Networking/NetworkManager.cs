@@ -14,8 +14,6 @@ namespace UnityEngine.Networking
 	public class NetworkBehaviour : MonoBehaviour
 	{
 		public bool isServer { get { return NetworkServer.active; } }
-		public virtual bool OnSerialize(NetworkWriter writer, bool initialState) { return false; }
-		public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
 	}
 
 	public class NetworkManager : MonoBehaviour
