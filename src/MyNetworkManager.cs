@@ -18,7 +18,6 @@ public class MyNetworkManager : NetworkManager
 	public string player2NameString = "";
 	private bool matchCreated = false;
 	IEnumerator waitForOtherPlayers;
-	NetworkConnection c;
     private Game gameScript;
     private Menu menuScript;
 

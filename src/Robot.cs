@@ -19,7 +19,6 @@ public class Robot : MonoBehaviour
 
     public GameObject crown;
 
-    bool swim;
     Animator anim;
 	Game game;
 	Vector3 position, attackPos;
