@@ -449,7 +449,7 @@ public class Game : NetworkBehaviour
             }
             else
             {//selected another, but the same color robot
-                if ((tile.robot && tile.robot.red == player1Turn) ? true : false)
+                if (tile.robot && tile.robot.red == player1Turn)
                 {
                     if (robotsWithJumps.Count > 0 && forcedJumps)
                     {
@@ -488,7 +488,7 @@ public class Game : NetworkBehaviour
                     {
                         if (tile.robot == null)
                         {
-                            ((MeshRenderer)tile.GetComponent<MeshRenderer>()).material = redMat;
+                            tile.GetComponent<MeshRenderer>().material = redMat;
                             nobeep.Play();
                         }
                     }
@@ -500,7 +500,7 @@ public class Game : NetworkBehaviour
 
                         selectedTile1.robot.DoJump(selectedTile2.transform);
                         selectedTile1.ShowSelected(false);
-                        ((MeshRenderer)tile.GetComponent<MeshRenderer>()).material = yellowMat;
+                        tile.GetComponent<MeshRenderer>().material = yellowMat;
 
                         yesbeep.Play();
                     }
@@ -520,14 +520,14 @@ public class Game : NetworkBehaviour
                     foreach (Tile t in validAttackTiles)
                         t.Highlight(false);
                     selectedTile1.ShowSelected(false);
-                    ((MeshRenderer)tile.GetComponent<MeshRenderer>()).material = yellowMat;
+                    tile.GetComponent<MeshRenderer>().material = yellowMat;
 
                     yesbeep.Play();
                 }
                 else
                 if (tile.robot == null)
                 {
-                    ((MeshRenderer)tile.GetComponent<MeshRenderer>()).material = redMat;
+                    tile.GetComponent<MeshRenderer>().material = redMat;
                     nobeep.Play();
                 }
 
@@ -549,7 +549,7 @@ public class Game : NetworkBehaviour
         return null;
     }
 
-    System.Collections.IEnumerator MakeComputerMove()
+    IEnumerator MakeComputerMove()
     {
         // While a multi-jump is in progress (cantDeselect), the piece is already selected, so the
         // selection delay and the selection step are skipped.
@@ -577,7 +577,7 @@ public class Game : NetworkBehaviour
         int[] result = new int[4];
         // result comes back as { from x, from y, to x, to y }. difficulty (1, 3 or 5) is passed
         // straight through, and is 0 if no difficulty string was stored.
-        int score = Engine.MiniMax(positions, 0, difficulty, result, 2, counter);
+        Engine.MiniMax(positions, 0, difficulty, result, 2, counter);
 
         Tile blueRobotTile = null;
         // A result origin of (0,0) is taken as a real move only when tile (0,0) holds a blue
