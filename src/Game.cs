@@ -563,13 +563,13 @@ public class Game : NetworkBehaviour
             for (int j = 0; j < 8; j++)
             {
                 if (!tiles[j, i])
-                    positions[j, i] = 0;
+                    positions[j, i] = Checkers.EMPTY;
                 else if (!tiles[j, i].robot)
-                    positions[j, i] = 0;
+                    positions[j, i] = Checkers.EMPTY;
                 else if (tiles[j, i].robot.red)
-                    positions[j, i] = tiles[j, i].robot.isCrowned ? 3 : 1;
+                    positions[j, i] = tiles[j, i].robot.isCrowned ? Checkers.WKING : Checkers.WHITE;
                 else
-                    positions[j, i] = tiles[j, i].robot.isCrowned ? 4 : 2;
+                    positions[j, i] = tiles[j, i].robot.isCrowned ? Checkers.BKING : Checkers.BLACK;
             }
 
         int[] counter = new int[1];
@@ -577,7 +577,7 @@ public class Game : NetworkBehaviour
         int[] result = new int[4];
         // result comes back as { from x, from y, to x, to y }. difficulty (1, 3 or 5) is passed
         // straight through, and is 0 if no difficulty string was stored.
-        Engine.MiniMax(positions, 0, difficulty, result, 2, counter);
+        Engine.MiniMax(positions, 0, difficulty, result, Checkers.BLACK, counter);
 
         Tile blueRobotTile = null;
         // A result origin of (0,0) is taken as a real move only when tile (0,0) holds a blue

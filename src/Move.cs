@@ -29,9 +29,9 @@ public class Move
 				// True only when i+j is odd, so only the playable dark squares are scanned.
 				if((i+j)/2f != ((i+j)/2))
 				{
-					if(toMove==1)
+					if(toMove==Checkers.WHITE)
 					{
-						if(position[i,j] == 1 || position[i,j] == 3)
+						if(position[i,j] == Checkers.WHITE || position[i,j] == Checkers.WKING)
 						{
 							if(canWalk(position, i, j))
 							{
@@ -43,9 +43,9 @@ public class Move
 							}
 						}
 					}
-					if(toMove==2)
+					if(toMove==Checkers.BLACK)
 					{
-						if(position[i,j] == 2 || position[i,j] == 4)
+						if(position[i,j] == Checkers.BLACK || position[i,j] == Checkers.BKING)
 						{
 							if(canWalk(position, i, j))
 							{
@@ -82,15 +82,15 @@ public class Move
 			if( Mathf.Abs(end_i - start_i) == 1)
 			{
 				position[end_i, end_j] = position[start_i, start_j];
-				position[start_i, start_j] = 0;
+				position[start_i, start_j] = Checkers.EMPTY;
 			}
 			else
 			{
 				// A jump spans two squares, so the midpoint is the captured square. Example:
 				// (2,1)->(4,3) clears (3,2).
-				position[(start_i+end_i)/2, (start_j+end_j)/2] = 0;
+				position[(start_i+end_i)/2, (start_j+end_j)/2] = Checkers.EMPTY;
 				position[end_i, end_j] = position[start_i, start_j];
-				position[start_i, start_j] = 0;
+				position[start_i, start_j] = Checkers.EMPTY;
 			}
 			
 			// Checked before crowning, so a man that is crowned on its landing square is tested
@@ -100,13 +100,13 @@ public class Move
 				ret = LEGALMOVE;	//no further capture from the landing square
 			}
 			
-			if( position[end_i, end_j] == 1 && end_j == 7) //piece is white and has reached the bottom row
+			if( position[end_i, end_j] == Checkers.WHITE && end_j == 7) //piece is white and has reached the bottom row
 			{
-				position[end_i, end_j] = 3;
+				position[end_i, end_j] = Checkers.WKING;
 			}
-			else if( position[end_i, end_j] == 2 && end_j == 0) 	//piece is black and has reached the top row
+			else if( position[end_i, end_j] == Checkers.BLACK && end_j == 0) 	//piece is black and has reached the top row
 			{
-				position[end_i, end_j] = 4;
+				position[end_i, end_j] = Checkers.BKING;
 			}
 		}
 		
@@ -130,7 +130,7 @@ public class Move
 			return ILLEGALMOVE;
 		}
 
-		if( position[end_i, end_j] != 0)
+		if( position[end_i, end_j] != Checkers.EMPTY)
 		{
 			return ILLEGALMOVE;
 		}
@@ -141,13 +141,13 @@ public class Move
 		{
 			switch(position[start_i,start_j])
 			{
-			case 1:
-			case 3:
+			case Checkers.WHITE:
+			case Checkers.WKING:
 				for(int i=0; i<8; i++)
 				{
 					for(int j=0; j<8; j++)
 					{
-						if(position[i,j] == 1 || position[i,j] == 3)
+						if(position[i,j] == Checkers.WHITE || position[i,j] == Checkers.WKING)
 						{
 							if(canCapture(position, i, j))
 							{
@@ -157,13 +157,13 @@ public class Move
 					}
 				}
 				break;
-			case 2:
-			case 4:
+			case Checkers.BLACK:
+			case Checkers.BKING:
 				for(int i=0; i<8; i++)
 				{
 					for(int j=0; j<8; j++)
 					{
-						if(position[i,j] == 2 || position[i,j] == 4)
+						if(position[i,j] == Checkers.BLACK || position[i,j] == Checkers.BKING)
 						{
 							if(canCapture(position, i, j))
 							{
@@ -177,22 +177,22 @@ public class Move
 
 			switch(position[start_i,start_j])
 			{
-			case 1:
+			case Checkers.WHITE:
 				if(end_j-start_j==1)
 				{
 					return LEGALMOVE;
 				}
 				break;
 				
-			case 2:
+			case Checkers.BLACK:
 				if(end_j-start_j==-1)
 				{
 					return LEGALMOVE;
 				}
 				break;
 				
-			case 3:
-			case 4:
+			case Checkers.WKING:
+			case Checkers.BKING:
 				if(Mathf.Abs(end_j-start_j)==1)
 				{
 					return LEGALMOVE;
@@ -207,16 +207,16 @@ public class Move
 			int middle_j = (start_j+end_j)/2;
 			int middle_piece = position[middle_i, middle_j];
 			
-			if(turn == 1)	//white
+			if(turn == Checkers.WHITE)	//white
 			{
-				if( middle_piece != 2 && middle_piece != 4 )	//not moving past an enemy piece
+				if( middle_piece != Checkers.BLACK && middle_piece != Checkers.BKING )	//not moving past an enemy piece
 				{
 					return ILLEGALMOVE;
 				}
 			}
 			else
 			{
-				if( middle_piece != 1 && middle_piece != 3 )	//not moving past an enemy piece
+				if( middle_piece != Checkers.WHITE && middle_piece != Checkers.WKING )	//not moving past an enemy piece
 				{
 					return ILLEGALMOVE;
 				}
@@ -224,22 +224,22 @@ public class Move
 
 			switch(position[start_i,start_j])
 			{
-			case 1:
+			case Checkers.WHITE:
 				if( (end_j-start_j)!=2 )
 				{
 					return ILLEGALMOVE;
 				}
 				break;
 		
-			case 2:
+			case Checkers.BLACK:
 				if( (end_j-start_j)!=-2 )
 				{
 					return ILLEGALMOVE;
 				}
 				break;
 		
-			case 3:
-			case 4:
+			case Checkers.WKING:
+			case Checkers.BKING:
 				if( Mathf.Abs(end_j-start_j)!=2 )
 				{
 					return ILLEGALMOVE;
@@ -273,7 +273,7 @@ public class Move
 			return ILLEGALMOVE;
 		}
 
-		if( position[end_i, end_j] != 0)
+		if( position[end_i, end_j] != Checkers.EMPTY)
 		{
 			return ILLEGALMOVE;
 		}
@@ -282,22 +282,22 @@ public class Move
 		{
 			switch(position[start_i,start_j])
 			{
-			case 1:
+			case Checkers.WHITE:
 				if(end_j-start_j==1)
 				{
 					return LEGALMOVE;
 				}
 				break;
 				
-			case 2:
+			case Checkers.BLACK:
 				if(end_j-start_j==-1)
 				{
 					return LEGALMOVE;
 				}
 				break;
 				
-			case 3:
-			case 4:
+			case Checkers.WKING:
+			case Checkers.BKING:
 				if(Mathf.Abs(end_j-start_j)==1)
 				{
 					return LEGALMOVE;
@@ -348,53 +348,53 @@ public class Move
 	{
 		switch( position[i,j] )
 		{
-		case 1:
+		case Checkers.WHITE:
 			if(i+2<8 && j+2<8)
 			{
-				if( (position[i+1,j+1] == 2 || position[i+1,j+1] == 4) && position[i+2,j+2] == 0)
+				if( (position[i+1,j+1] == Checkers.BLACK || position[i+1,j+1] == Checkers.BKING) && position[i+2,j+2] == Checkers.EMPTY)
 				{
 					return true;
 				}
 			}
 			if(i-2>-1 && j+2<8)
 			{
-				if( (position[i-1,j+1] == 2 || position[i-1,j+1] == 4) && position[i-2,j+2] == 0)
+				if( (position[i-1,j+1] == Checkers.BLACK || position[i-1,j+1] == Checkers.BKING) && position[i-2,j+2] == Checkers.EMPTY)
 				{
 					return true;
 				}
 			}
 		break;
 			
-		case 2:
+		case Checkers.BLACK:
 			if(i+2<8 && j-2>-1)
 			{
-				if( (position[i+1,j-1] == 1 || position[i+1,j-1] == 3) && position[i+2,j-2] == 0)
+				if( (position[i+1,j-1] == Checkers.WHITE || position[i+1,j-1] == Checkers.WKING) && position[i+2,j-2] == Checkers.EMPTY)
 				{
 					return true;
 				}
 			}
 			if(i-2>-1 && j-2>-1)
 			{
-				if( (position[i-1,j-1] == 1 || position[i-1,j-1] == 3) && position[i-2,j-2] == 0)
+				if( (position[i-1,j-1] == Checkers.WHITE || position[i-1,j-1] == Checkers.WKING) && position[i-2,j-2] == Checkers.EMPTY)
 				{
 					return true;
 				}
 			}
 			break;
 
-		case 3:
+		case Checkers.WKING:
 			if(i+2<8)
 			{
 				if(j+2<8)
 				{
-					if( (position[i+1,j+1] == 2 || position[i+1,j+1] == 4) && position[i+2,j+2] == 0)
+					if( (position[i+1,j+1] == Checkers.BLACK || position[i+1,j+1] == Checkers.BKING) && position[i+2,j+2] == Checkers.EMPTY)
 					{
 						return true;
 					}
 				}
 				if(j-2>-1)
 				{
-					if( (position[i+1,j-1] == 2 || position[i+1,j-1] == 4) && position[i+2,j-2] == 0)
+					if( (position[i+1,j-1] == Checkers.BLACK || position[i+1,j-1] == Checkers.BKING) && position[i+2,j-2] == Checkers.EMPTY)
 					{
 						return true;
 					}
@@ -404,14 +404,14 @@ public class Move
 			{
 				if(j+2<8)
 				{
-					if( (position[i-1,j+1] == 2 || position[i-1,j+1] == 4) && position[i-2,j+2] == 0)
+					if( (position[i-1,j+1] == Checkers.BLACK || position[i-1,j+1] == Checkers.BKING) && position[i-2,j+2] == Checkers.EMPTY)
 					{
 						return true;
 					}
 				}
 				if(j-2>-1)
 				{
-					if( (position[i-1,j-1] == 2 || position[i-1,j-1] == 4) && position[i-2,j-2] == 0)
+					if( (position[i-1,j-1] == Checkers.BLACK || position[i-1,j-1] == Checkers.BKING) && position[i-2,j-2] == Checkers.EMPTY)
 					{
 						return true;
 					}
@@ -419,19 +419,19 @@ public class Move
 			}
 		break;
 			
-		case 4:
+		case Checkers.BKING:
 			if(i+2<8)
 			{
 				if(j+2<8)
 				{
-					if( (position[i+1,j+1] == 1 || position[i+1,j+1] == 3) && position[i+2,j+2] == 0)
+					if( (position[i+1,j+1] == Checkers.WHITE || position[i+1,j+1] == Checkers.WKING) && position[i+2,j+2] == Checkers.EMPTY)
 					{
 						return true;
 					}
 				}
 				if(j-2>-1)
 				{
-					if( (position[i+1,j-1] == 1 || position[i+1,j-1] == 3) && position[i+2,j-2] == 0)
+					if( (position[i+1,j-1] == Checkers.WHITE || position[i+1,j-1] == Checkers.WKING) && position[i+2,j-2] == Checkers.EMPTY)
 					{
 						return true;
 					}
@@ -441,14 +441,14 @@ public class Move
 			{
 				if(j+2<8)
 				{
-					if( (position[i-1,j+1] == 1 || position[i-1,j+1] == 3) && position[i-2,j+2] == 0)
+					if( (position[i-1,j+1] == Checkers.WHITE || position[i-1,j+1] == Checkers.WKING) && position[i-2,j+2] == Checkers.EMPTY)
 					{
 						return true;
 					}
 				}
 				if(j-2>-1)
 				{
-					if( (position[i-1,j-1] == 1 || position[i-1,j-1] == 3) && position[i-2,j-2] == 0)
+					if( (position[i-1,j-1] == Checkers.WHITE || position[i-1,j-1] == Checkers.WKING) && position[i-2,j-2] == Checkers.EMPTY)
 					{
 						return true;
 					}
@@ -471,22 +471,22 @@ public class Move
 	{
 		switch( position[i,j] )
 		{
-		case 1:
+		case Checkers.WHITE:
 			if( isEmpty(position, i+1, j+1) || isEmpty(position, i-1, j+1) )
 			{
 				return true;
 			}
 		break;
 			
-		case 2:
+		case Checkers.BLACK:
 			if( isEmpty(position, i+1, j-1) || isEmpty(position, i-1, j-1) )
 			{
 				return true;
 			}
 		break;
 			
-		case 3:
-		case 4:
+		case Checkers.WKING:
+		case Checkers.BKING:
 			if( isEmpty(position, i+1, j+1) || isEmpty(position, i+1, j-1) ||
 				isEmpty(position, i-1, j+1) || isEmpty(position, i-1, j-1) )
 			{
@@ -507,7 +507,7 @@ public class Move
 	/// <param name="j">J.</param>
 	private static bool isEmpty(int[,] position, int i, int j)
 	{
-		if(i>-1 && i<8 && j>-1 && j<8 && position[i, j] == 0)
+		if(i>-1 && i<8 && j>-1 && j<8 && position[i, j] == Checkers.EMPTY)
 		{
 			return true;
 		}
@@ -526,7 +526,7 @@ public class Move
 	/// <param name="j">J.</param>
 	private static bool isWhite(int[,] position, int i, int j)
 	{
-		if(i>-1 && i<8 && j>-1 && j<8 && color(position[i, j]) == 1)
+		if(i>-1 && i<8 && j>-1 && j<8 && color(position[i, j]) == Checkers.WHITE)
 		{
 			return true;
 		}
@@ -545,7 +545,7 @@ public class Move
 	/// <param name="j">J.</param>
 	private static bool isBlack(int[,] position, int i, int j)
 	{
-		if(i>-1 && i<8 && j>-1 && j<8 && (color(position[i, j]) == 2))
+		if(i>-1 && i<8 && j>-1 && j<8 && (color(position[i, j]) == Checkers.BLACK))
 		{
 			return true;
 		}
@@ -564,16 +564,16 @@ public class Move
 	{
 		switch( piece )
 		{
-		case 1:
-		case 3:
-			return 1;
+		case Checkers.WHITE:
+		case Checkers.WKING:
+			return Checkers.WHITE;
 			
-		case 2:
-		case 4:
-			return 2;
+		case Checkers.BLACK:
+		case Checkers.BKING:
+			return Checkers.BLACK;
 			
 		default:
-			return 0;
+			return Checkers.EMPTY;
 		}
 	}
 	
