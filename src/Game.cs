@@ -105,14 +105,14 @@ public class Game : NetworkBehaviour
             string s = LanguageHelper.GetTextValue((string)tuples[i, 0]);
             Text ui = (Text)tuples[i, 1];
 
-            bool b1 = false;
+            bool keepFont = false;
             // English keeps the font assigned in the inspector. Other languages get the matching
             // fallback font.
             string[] except = { "en" };
-            foreach (string s1 in except)
-                if (s1.Equals(PlayerPrefs.GetString("language")))
-                    b1 = true;
-            if (!b1)
+            foreach (string code in except)
+                if (code.Equals(PlayerPrefs.GetString("language")))
+                    keepFont = true;
+            if (!keepFont)
                 ui.font = f;
 
             ui.text = s;
@@ -271,12 +271,12 @@ public class Game : NetworkBehaviour
         PlayerPrefs.SetString("playing", "yes");
 
         // Depends on the order of the AudioSources on this object: intro, end, click, yes, no.
-        AudioSource[] x = GetComponents<AudioSource>();
-        introSound = x[0];
-        endSound = x[1];
-        click = x[2];
-        yesbeep = x[3];
-        nobeep = x[4];
+        AudioSource[] sounds = GetComponents<AudioSource>();
+        introSound = sounds[0];
+        endSound = sounds[1];
+        click = sounds[2];
+        yesbeep = sounds[3];
+        nobeep = sounds[4];
 
         robotsWithJumps = new System.Collections.Generic.List<Robot>();
 

@@ -363,15 +363,15 @@ public class Menu : MonoBehaviour
         float gap = (Screen.width - (4 * (menuButtonWidth + labelWidth + verticalGap) + menuButtonWidth / 2 + verticalGap / 2)) / 2;
         // Each entry must match a child name under languagesScreen and a column-0 name in
         // languages.
-        string[] strs = new string[]{"English", "Spanish", "French", "German", "Italian", "Arabic", "Portuguese", "Farsi", "Chinese", "Japanese",
+        string[] languageNames = new string[]{"English", "Spanish", "French", "German", "Italian", "Arabic", "Portuguese", "Farsi", "Chinese", "Japanese",
         "Korean", "Vietnamese", "Turkish", "Hindi", "Thai", "Russian", "Swahili", "Romanian", "Malaysian", "Greek",
         "Indonesian", "Polish", "Dutch", "Belarusian", "Danish", "Hungarian", "Latvian", "Lithuanian", "Norwegian", "Slovak", "Slovenian",
         "Ukrainian", "Swedish", "Bulgarian", "Czech", "Croatian", "Finnish", "Estonian"};
         int countX = 0;
         int countY = 0;
-        for (int i = 0; i < strs.Length; i++)
+        for (int i = 0; i < languageNames.Length; i++)
         {
-            RectTransform t = languagesScreen.Find(strs[i]).GetComponent<RectTransform>();
+            RectTransform t = languagesScreen.Find(languageNames[i]).GetComponent<RectTransform>();
             t.sizeDelta = new Vector2(menuButtonWidth, menuButtonWidth);
             t.anchoredPosition = new Vector2(countX * (menuButtonWidth + labelWidth + verticalGap) + menuButtonWidth / 2 + verticalGap / 2 + gap,
                 countY * menuButtonWidth - menuButtonWidth / 2 + countY * verticalGap);
