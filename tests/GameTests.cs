@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The Game scene's jobs and the rules they rest on, played through Tile presses as the example's
+/// The Game scene and the rules it rests on, played through Tile presses as the example's
 /// scene 1 joins them. Squares are (column, row); red starts on rows 0-2.
 /// </summary>
 public class GameTests

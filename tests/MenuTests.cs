@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The menu's jobs, through Menu as the example's scene 0 joins it.
+/// The menu, through Menu as the example's scene 0 joins it.
 /// </summary>
 public class MenuTests
 {
