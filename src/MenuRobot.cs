@@ -20,7 +20,6 @@ public class MenuRobot : MonoBehaviour
 	private Animator anim;
 	private Material trackMat;
 	private Vector3 position;
-	private bool left;
 	private bool backwards;
 	private AudioSource motorSound;
 
